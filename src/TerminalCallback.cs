@@ -20,7 +20,7 @@ namespace GenericEFTInterface
     public class TerminalCallback : PS_Terminal_Link_Callback
     {
         #region Fields
-        public Service.SetSignatureState _SigState;
+        public SetSignatureState _SigState;
         public bool _bReceiptPrinted;
         public Form1 parentForm;
         private static string _terminalId;
