@@ -130,7 +130,7 @@ namespace GenericEFTInterface.Tests
             }
             finally
             {
-                form.terminalCallback = new TerminalCallback(true) { parentForm = form };
+                new TerminalCallback(true); // the print flag is shared by every callback: turn it back on
             }
 
             Assert.Empty(File.ReadAllBytes(tillOutput));
