@@ -283,19 +283,19 @@ namespace GenericEFTInterface
         public void SendReceiptDataToEvdeVan(byte[] szReceiptData, int nPrinterNumber)
         {
             Trace.WriteLine(DateTime.Now + " sending receipt to TouchPoint");
-            string szReceivePointers = string.Format("{0:D2}{1:D38}\n", nPrinterNumber, 0);
-            byte[] szReceivePointersBytes = Encoding.ASCII.GetBytes(szReceivePointers);
+            string szHeader = string.Format("{0:D2}{1:D38}\n", nPrinterNumber, 0);
+            byte[] szHeaderBytes = Encoding.ASCII.GetBytes(szHeader);
 
             // One extra byte is left for the null terminator set below.
-            byte[] szTransferBytes = new byte[szReceivePointersBytes.Length + szReceiptData.Length + 1];
+            byte[] szTransferBytes = new byte[szHeaderBytes.Length + szReceiptData.Length + 1];
 
-            for (int i = 0; i < szReceivePointersBytes.Length; i++)
+            for (int i = 0; i < szHeaderBytes.Length; i++)
             {
-                szTransferBytes[i] = szReceivePointersBytes[i];
+                szTransferBytes[i] = szHeaderBytes[i];
             }
             for (int i = 0; i < szReceiptData.Length; i++)
             {
-                szTransferBytes[szReceivePointersBytes.Length + i] = szReceiptData[i];
+                szTransferBytes[szHeaderBytes.Length + i] = szReceiptData[i];
             }
 
             szTransferBytes[szTransferBytes.Length - 1] = 0;
